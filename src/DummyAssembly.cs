@@ -1,4 +1,8 @@
+using System;
 using System.Diagnostics.CodeAnalysis;
+using System.Globalization;
+using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Rendering;
 using UnityEngine.SceneManagement;
@@ -119,4 +123,53 @@ namespace ZThemeKSP2Layout
         }
     }
 
+    // ---- bar, settings and start --------------------------------------------
+
+    // The breadcrumb bar panel that CommsPin docks beside.
+    public class BreadcrumbBar : MonoBehaviour { public static RectTransform Bar; }
+
+    public static class Cfg
+    {
+        public static bool pinStagingLeft;
+        public static float stagingLeftGap = 6f;
+
+        // Each "name = value" line sets that field; a missing file, bad line or bad value changes nothing.
+        public static void Load(string path)
+        {
+            try
+            {
+                foreach (var kv in File.ReadAllLines(path).Select(l => l.Split('=')))
+                    try
+                    {
+                        var f = typeof(Cfg).GetField(kv[0].Trim());
+                        if (kv.Length == 2) f.SetValue(null, Convert.ChangeType(kv[1].Trim(), f.FieldType, CultureInfo.InvariantCulture));
+                    }
+                    catch { }
+            }
+            catch { }
+        }
+    }
+
+    // The start, made by KSP in each flight scene.
+    [KSPAddon(KSPAddon.Startup.Flight, false)]
+    public class LayoutAddon : MonoBehaviour
+    {
+        void Start()
+        {
+            Cfg.Load(Path.Combine(Path.GetDirectoryName(typeof(Cfg).Assembly.Location), "ZThemeKSP2Layout.cfg"));
+            var comms = KSP.UI.Screens.Flight.TelemetryUpdate.Instance;
+            if (comms != null)
+            {
+                var bar = (RectTransform)new GameObject("BreadcrumbBar", typeof(RectTransform)).transform;
+                bar.gameObject.AddComponent<BreadcrumbBar>();
+                bar.SetParent(comms.transform.parent, false);   // on the CommNet widget's canvas
+                bar.sizeDelta = new Vector2(300f, 28f);
+                bar.position = new Vector3(150f, Screen.height - 14f, 0f);   // flush in the top-left corner
+                BreadcrumbBar.Bar = bar;
+                comms.gameObject.AddComponent<CommsPin>();
+            }
+            var staging = KSP.UI.Screens.StageManager.Instance;
+            if (staging != null) staging.gameObject.AddComponent<StagingToolbarPin>();
+        }
+    }
 }
