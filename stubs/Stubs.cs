@@ -93,11 +93,6 @@ namespace UnityEngine
     public static class Screen { public static int width, height; }
 }
 
-// Placeholders: only the plug-in's using directives name these namespaces.
-namespace UnityEngine.Rendering { internal class Placeholder { } }
-namespace UnityEngine.SceneManagement { internal class Placeholder { } }
-namespace UnityEngine.UI { internal class Placeholder { } }
-
 // KSP: plain fields that the host sets.
 public static class MapView { public static bool MapIsEnabled; }
 
