@@ -43,10 +43,8 @@ namespace ZThemeKSP2Layout
                 self .GetWorldCorners(sc);
                 Vector3 selfCtr = (sc[0] + sc[2]) * 0.5f;
                 float   selfW   = sc[2].x - sc[0].x;
-                // Averages the top-left and bottom-right y, so this is the panel's vertical centre
-                // rather than its top.
-                float   panelTop= (bc[1].y + bc[3].y) * 0.5f;
-                Vector3 target  = new Vector3(bc[2].x + 8f + selfW * 0.5f, panelTop, selfCtr.z);   // panel's right edge + gap + half own width, vertically centred on the panel
+                float   panelMid= (bc[1].y + bc[3].y) * 0.5f;
+                Vector3 target  = new Vector3(bc[2].x + 8f + selfW * 0.5f, panelMid, selfCtr.z);   // panel's right edge + gap + half own width, vertically centred on the panel
                 // Adds an offset instead of setting the position, so the pivot's location within
                 // the rect doesn't matter.
                 transform.position += target - selfCtr;   // shift it so its centre sits at the target on both axes
