@@ -103,10 +103,10 @@ namespace ZThemeKSP2Layout
                 Vector3 selfCtr2 = (sc[0] + sc[2]) * 0.5f;
                 float selfW2 = sc[2].x - sc[0].x;
                 float target = tc[0].x - 6f;
-                float toolbarBuffer = Screen.width * 0.3f;
+                float minTarget = Screen.width * 0.3f;
                 // Floor at 30% of screen width: on a 1920-wide screen the right edge never goes
                 // left of x=576, even if the launcher sits further left.
-                if (target < toolbarBuffer) target = toolbarBuffer;
+                if (target < minTarget) target = minTarget;
                 // Moves only on x, so the right edge lands at target. Example: launcher left edge
                 // at x=1400 gives target 1394; a 200-wide element centred at 1000 shifts by
                 // 1394-100-1000 = +294.
