@@ -120,7 +120,7 @@ namespace ZThemeKSP2Layout
     // ---- bar, settings and start --------------------------------------------
 
     // The breadcrumb bar panel that CommsPin docks beside.
-    public class BreadcrumbBar : MonoBehaviour { public static RectTransform Bar; }
+    public static class BreadcrumbBar { public static RectTransform Bar; }
 
     public static class Cfg
     {
@@ -155,7 +155,6 @@ namespace ZThemeKSP2Layout
             if (comms != null)
             {
                 var bar = (RectTransform)new GameObject("BreadcrumbBar", typeof(RectTransform)).transform;
-                bar.gameObject.AddComponent<BreadcrumbBar>();
                 bar.SetParent(comms.transform.parent, false);   // on the CommNet widget's canvas
                 bar.sizeDelta = new Vector2(300f, 28f);
                 bar.position = new Vector3(150f, Screen.height - 14f, 0f);   // flush in the top-left corner
